@@ -276,7 +276,7 @@ namespace Belsavia
                     try
                     {
                         config = new Config();
-                        if (!row.IsNull("license")) config.setCOM(row[0].ToString());
+                        if (!row.IsNull("license")) config.setLicense(row[0].ToString());
                     }
                     catch (Exception e)
                     {

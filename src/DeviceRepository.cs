@@ -264,8 +264,7 @@ namespace Belsavia
         public static void refreshList()
         {
 
-            // Reuses the row controls already built rather than creating new ones. Only ListRow
-            // and ListRowEK are added back, so a List2030 row does not appear here.
+            // Reuses the row controls already built rather than creating new ones.
             getStackPanel().Children.Clear();
             foreach (Device device in DeviceList)
             {
@@ -279,6 +278,10 @@ namespace Belsavia
                 {
                     getStackPanel().Children.Add(device.ListRowEK);
 
+                }
+                if (device.List2030 != null)
+                {
+                    getStackPanel().Children.Add(device.List2030);
                 }
                 
                 
@@ -476,9 +479,8 @@ namespace Belsavia
         {
             int iloscAlarmow = 0;
 
-            // Counts only rows whose Alarm is "*". listParams writes the E-codes into Alarm and
-            // puts "*" in D1, so rows it builds do not add to this count.
-            foreach (var kolekcja in list.Where(kolekcja => kolekcja.Alarm == "*"))
+            // Counts the rows that carry an alarm code: listParams writes the E-codes into Alarm.
+            foreach (var kolekcja in list.Where(kolekcja => kolekcja.Alarm != null && kolekcja.Alarm.StartsWith("E")))
             {
                 iloscAlarmow++;
             }
@@ -596,16 +598,15 @@ namespace Belsavia
                 int i = 0;
                 foreach (string file in files)
                 {
-                    int indexA = Path.GetFileName(file).IndexOf("_");
-                    
+                    // Names are <name>_<id>_<time>.pdf and a name may hold "_" too, so the id is
+                    // the part between the last two underscores.
+                    string nazwaPliku = Path.GetFileNameWithoutExtension(file);
+                    int indexB = nazwaPliku.LastIndexOf("_");
+                    int indexA = indexB > 0 ? nazwaPliku.LastIndexOf("_", indexB - 1) : -1;
                     
                     if (indexA >= 0)
                     {
-                        // Takes only the single character right after the first "_" in the file
-                        // name and compares it with the id. For ids of two or more digits this
-                        // never matches, and an id of 1 also matches names whose number starts
-                        // with 1, such as 12.
-                        if (Path.GetFileName(file).Substring((indexA + 1), 1).Equals(id.ToString()))
+                        if (nazwaPliku.Substring(indexA + 1, indexB - indexA - 1).Equals(id.ToString()))
                         {
                             string imagePath = "C:\\Users\\User\\Documents\\Projekty\\Belsavia\\belsavia\\Belsavia\\Images\\logo.png";
 

@@ -177,11 +177,10 @@ namespace Belsavia
         {
             Int32 a;
             // Joins a big-endian pair into a 16-bit value and reads it as signed. For example,
-            // 0xFF, 0x38 gives 65336 and then -200. The value 32768 itself is not above the limit,
-            // so it stays +32768 rather than becoming -32768.
+            // 0xFF, 0x38 gives 65336 and then -200, and 0x80, 0x00 gives -32768.
             a = (tab[position1] * 256 + tab[position2]);
 
-            if (a > 32768)
+            if (a >= 32768)
             {
                 // Subtracting 32768 twice is the same as subtracting 65536, which is two's
                 // complement for a 16-bit word.
@@ -520,12 +519,11 @@ namespace Belsavia
                             if(pakietdec[0]==0x01)
                             {
                                 device.setDefrostTemperature(Convert.ToDouble(pakietdec[2]) / 10);
-                                // Here the integer division happens before the conversion, so the
-                                // tenths are dropped. For example, 45 becomes 4, not 4.5.
-                                device.setOnTempCoolingMode(Convert.ToDouble(pakietdec[3]/10));
-                                device.setOffTempCoolingMode(Convert.ToDouble(pakietdec[4]/10));
-                                device.setOnTempHeatingMode(Convert.ToDouble(pakietdec[5]/10));
-                                device.setOffTempHeatingMode(Convert.ToDouble(pakietdec[6]/10));
+                                // Setpoints are in tenths too: 45 becomes 4.5.
+                                device.setOnTempCoolingMode(Convert.ToDouble(pakietdec[3]) / 10);
+                                device.setOffTempCoolingMode(Convert.ToDouble(pakietdec[4]) / 10);
+                                device.setOnTempHeatingMode(Convert.ToDouble(pakietdec[5]) / 10);
+                                device.setOffTempHeatingMode(Convert.ToDouble(pakietdec[6]) / 10);
                                 // Bytes 17 and 18 are register 7. On type 1 it is decoded with the
                                 // 0x0802 layout, and on type 2 with the 0x004B layout.
                                 device = readBitValue(pakietodp[17], pakietodp[18], device, 0x0802);
@@ -546,8 +544,8 @@ namespace Belsavia
                         else
                         {
                             
-                            device.setOnTempCoolingMode(Convert.ToDouble(pakietdec[3] / 10));
-                            device.setOffTempCoolingMode(Convert.ToDouble(pakietdec[4] / 10));
+                            device.setOnTempCoolingMode(Convert.ToDouble(pakietdec[3]) / 10);
+                            device.setOffTempCoolingMode(Convert.ToDouble(pakietdec[4]) / 10);
                             // In the type 3 layout, register 6 holds the alarm word (0x0014) and
                             // register 7 holds the fan and cooling word (0x0015).
                             device = readBitValue(pakietodp[15], pakietodp[16], device, 0x0014);

@@ -158,9 +158,8 @@ namespace Belsavia
             string log_row = readFile(pathRow);
             string[] LogListHtml = new string[LogList.Count+2];
             int l = 0;
-            // The loop starts at 1, so LogList[0] is never written. Slot 1 is filled from
-            // LogList[1]. Slot Count stays null, and string concatenation treats null as empty.
-            for (int i = 1; i < LogList.Count ; i++)
+            // Slot 0 holds the header, so LogList[i] goes to slot i + 1.
+            for (int i = 0; i < LogList.Count ; i++)
             {
                 string tmp_string  = replace_in_file(log_row, "$data",  LogList[i].Date);
                 tmp_string = replace_in_file(tmp_string, "$temp1", LogList[i].T1);
@@ -177,7 +176,7 @@ namespace Belsavia
                     l++;
                 }
 
-                LogListHtml[i] = tmp_string;
+                LogListHtml[i + 1] = tmp_string;
             }
 
             string pathLegend = Path.Combine(Environment.CurrentDirectory, @"Modules\", "legend.html");

@@ -1,0 +1,27 @@
+namespace Belsavia.Properties
+{
+    using System.Globalization;
+    using System.Resources;
+
+    /// <summary>
+    /// Strongly typed access to Resources.resx.
+    /// </summary>
+    internal class Resources
+    {
+        private static ResourceManager resourceMan;
+
+        internal static ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                {
+                    resourceMan = new ResourceManager("Belsavia.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        internal static CultureInfo Culture { get; set; }
+    }
+}
