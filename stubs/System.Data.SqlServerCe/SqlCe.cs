@@ -39,8 +39,7 @@ namespace System.Data.SqlServerCe
                 throw new InvalidOperationException("The connection is already open.");
             }
             string directory = AppDomain.CurrentDomain.GetData("DataDirectory") as string ?? AppDomain.CurrentDomain.BaseDirectory;
-            string path = dataSource.Replace("|DataDirectory|", directory + "\\").Replace('\\', Path.DirectorySeparatorChar);
-            path = Path.GetFullPath(path);
+            string path = dataSource.Replace("|DataDirectory|", directory.TrimEnd('\\', '/')).Replace('\\', Path.DirectorySeparatorChar);
             bool create = !File.Exists(path);
             SqliteConnection connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path }.ToString());
             connection.Open();
