@@ -1,6 +1,6 @@
 // Stand-in for the MahApps.Metro dialogs that Belsavia uses: a custom dialog is a small window
-// owned by the main window, a message dialog is a MessageBox, a progress dialog is a small window
-// with its message and a cancel button.
+// owned by the main window, a message dialog is a MessageBox shown after the calling handler has
+// returned, a progress dialog is a small window with its message and a cancel button.
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -35,13 +35,18 @@ namespace MahApps.Metro.Controls.Dialogs
         private readonly Window window;
         private readonly TextBlock message;
         private volatile bool canceled;
+        private bool closing;
 
         internal ProgressDialogController(Window window, TextBlock message, Button cancel)
         {
             this.window = window;
             this.message = message;
             cancel.Click += (s, e) => canceled = true;
-            window.Closed += (s, e) => IsOpen = false;
+            window.Closed += (s, e) =>
+            {
+                IsOpen = false;
+                canceled = canceled || !closing;
+            };
             IsOpen = true;
         }
 
@@ -63,7 +68,11 @@ namespace MahApps.Metro.Controls.Dialogs
 
         public Task CloseAsync()
         {
-            window.Dispatcher.Invoke(() => window.Close());
+            window.Dispatcher.Invoke(() =>
+            {
+                closing = true;
+                window.Close();
+            });
             return Task.CompletedTask;
         }
     }
@@ -102,8 +111,13 @@ namespace MahApps.Metro.Controls.Dialogs
         public static Task<MessageDialogResult> ShowMessageAsync(this MetroWindow window, string title, string message, MessageDialogStyle style = MessageDialogStyle.Affirmative, MetroDialogSettings settings = null)
         {
             MessageBoxButton buttons = style == MessageDialogStyle.Affirmative ? MessageBoxButton.OK : MessageBoxButton.OKCancel;
-            MessageBoxResult result = window != null && window.IsVisible ? MessageBox.Show(window, message, title, buttons) : MessageBox.Show(message, title, buttons);
-            return Task.FromResult(result == MessageBoxResult.OK ? MessageDialogResult.Affirmative : MessageDialogResult.Negative);
+            TaskCompletionSource<MessageDialogResult> answer = new TaskCompletionSource<MessageDialogResult>();
+            Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                MessageBoxResult result = window != null && window.IsVisible ? MessageBox.Show(window, message, title, buttons) : MessageBox.Show(message, title, buttons);
+                answer.SetResult(result == MessageBoxResult.OK ? MessageDialogResult.Affirmative : MessageDialogResult.Negative);
+            }));
+            return answer.Task;
         }
 
         public static Task<ProgressDialogController> ShowProgressAsync(this MetroWindow window, string title, string message, bool isCancelable = false, MetroDialogSettings settings = null)
