@@ -40,7 +40,7 @@ namespace Belsavia
                 else { Console.WriteLine("Brak dostępu do internetu"); }
 
 
-                while (true)
+                while (true) try
                 {
                     if (DeviceRepository.getModbus() != null)
                     {
@@ -387,7 +387,7 @@ namespace Belsavia
                                             Device dd = DeviceRepository.findBySN(dev.getSerial());
                                             dev.setStatus(dd.getStatus());
                                             dev.setDateSave(DateTime.Now);
-                                            dbConnection.insertDbq1000_log(dev.getId(), dev.getCrDate(), dev.getDateSave(), dev.getTemp1(), dev.getTemp2(), dev.getSerial(), dev.getD1(), dev.getDefrosting(), dev.getCompressor(), dev.getFan(), dev.getAlarmRelay(), dev.getLight());
+                                            dbConnection.insertDbq1000_log(dev.getId(), dev.getCrDate(), dev.getDateSave(), dev.getTemp1(), dev.getTemp2(), dev.getSerial(), dev.getD1(), dev.getDefrosting(), dev.getCompressor(), dev.getFan(), dev.getStatus(), dev.getLight());
                                             dev.setAuxD1(ms.getAux(dev));
                                             dev.setAuxD2(ms.getAuxD2(dev));
                                         }
@@ -441,6 +441,13 @@ namespace Belsavia
                         }
                     }
                 }
+                catch (Exception exe)
+                {
+                    // A failed pass, such as a bad parameter file or a database error, ends only
+                    // its operation: polling goes on with the next pass.
+                    Console.WriteLine("petla backgroundowa: " + exe.Message);
+                    ModbusService.setOperation("read_default");
+                }
             }
             catch (Exception exe)
             {
@@ -482,7 +489,7 @@ namespace Belsavia
                                         {
                                             listRow.ListRowEK.productOffline();
                                         }
-                                        listRow.ListRowEK.updatedStatus(listRow.getId(), listRow.getTemp1());
+                                        listRow.ListRowEK?.updatedStatus(listRow.getId(), listRow.getTemp1());
                                     }
                                     if (listRow.getTyp() == 2)
                                     {
@@ -494,7 +501,7 @@ namespace Belsavia
                                         {
                                             listRow.ListRow.productOffline();
                                         }
-                                        listRow.ListRow.updatedStatus(listRow.getId(), listRow.getTemp1());
+                                        listRow.ListRow?.updatedStatus(listRow.getId(), listRow.getTemp1());
                                     }
                                     if (listRow.getTyp() == 3)
                                     {
@@ -506,7 +513,7 @@ namespace Belsavia
                                         {
                                             listRow.List2030.productOffline();
                                         }
-                                        listRow.List2030.updatedStatus(listRow.getId(), listRow.getTemp1());
+                                        listRow.List2030?.updatedStatus(listRow.getId(), listRow.getTemp1());
                                     }
                                 }
                             }
@@ -540,7 +547,7 @@ namespace Belsavia
                             {
                                 MainWindow.controller.SetMessage("Postęp skanowania: " + percent + " %");
                             }
-                            if (percent == 99 || e.UserState.GetType() == typeof(List<string>))
+                            if (e.UserState.GetType() == typeof(List<string>))
                             {
                                 
                                 var ddd = DeviceRepository.getDeviceList();

@@ -413,41 +413,47 @@ namespace Belsavia
             DataSet dtset = new DataSet();
             baza = getDbConnection();
             baza.Open();
-            // The start is exclusive and the end is inclusive. For the range 10:00–11:00, a row at
-            // 11:00 is returned and a row at 10:00 is not, so back-to-back periods never count a
-            // row twice.
-            string selectString = "Select date, t1, t2, serial, d1, defrosting, compressor, fan, alarm from q1000_log WHERE (date > @start) AND (date <= @end) AND (uid = " + id + ")";
-   
-            SqlCeCommand odbcmd = new SqlCeCommand(selectString, baza);
-            odbcmd.Parameters.Add("@start", SqlDbType.DateTime, 20).Value = start;
-            odbcmd.Parameters.Add("@end", SqlDbType.DateTime, 20).Value = end;
-            SqlCeDataAdapter oda = new SqlCeDataAdapter(odbcmd);
-            DataTable productsTable = new DataTable("q1000_log");
-            oda.Fill(productsTable);
-            foreach (DataRow row in productsTable.Rows)
+            try
             {
-                try
+                // The start is exclusive and the end is inclusive. For the range 10:00–11:00, a row at
+                // 11:00 is returned and a row at 10:00 is not, so back-to-back periods never count a
+                // row twice.
+                string selectString = "Select date, t1, t2, serial, d1, defrosting, compressor, fan, alarm from q1000_log WHERE (date > @start) AND (date <= @end) AND (uid = " + id + ")";
+   
+                SqlCeCommand odbcmd = new SqlCeCommand(selectString, baza);
+                odbcmd.Parameters.Add("@start", SqlDbType.DateTime, 20).Value = start;
+                odbcmd.Parameters.Add("@end", SqlDbType.DateTime, 20).Value = end;
+                SqlCeDataAdapter oda = new SqlCeDataAdapter(odbcmd);
+                DataTable productsTable = new DataTable("q1000_log");
+                oda.Fill(productsTable);
+                foreach (DataRow row in productsTable.Rows)
                 {
-                    // Each log row is returned as a Device holding one reading. The t1 value and
-                    // the date are required here, while the other columns are optional.
-                    Device device = new Device();
-                    device.setDate(Convert.ToDateTime(row[0]));
-                    device.setTemp1(Convert.ToDouble(row[1]));
-                    if (!row.IsNull("t2")) device.setTemp2(Convert.ToDouble(row[2]));
-                    if (!row.IsNull("serial")) device.setSerial(row[3].ToString());
-                    if (!row.IsNull("d1")) device.setD1((int)row[4]);
-                    if (!row.IsNull("defrosting")) device.setDefrosting((int)row[5]);
-                    if (!row.IsNull("compressor")) device.setCompressor((int)row[6]);
-                    if (!row.IsNull("fan")) device.setFan((int)row[7]);
-                    if (!row.IsNull("alarm")) device.setAlarmReport((int)row[8]);
-                    devices.Add(device);
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine("Wyjątek: " + e.Message);
+                    try
+                    {
+                        // Each log row is returned as a Device holding one reading. The t1 value and
+                        // the date are required here, while the other columns are optional.
+                        Device device = new Device();
+                        device.setDate(Convert.ToDateTime(row[0]));
+                        device.setTemp1(Convert.ToDouble(row[1]));
+                        if (!row.IsNull("t2")) device.setTemp2(Convert.ToDouble(row[2]));
+                        if (!row.IsNull("serial")) device.setSerial(row[3].ToString());
+                        if (!row.IsNull("d1")) device.setD1((int)row[4]);
+                        if (!row.IsNull("defrosting")) device.setDefrosting((int)row[5]);
+                        if (!row.IsNull("compressor")) device.setCompressor((int)row[6]);
+                        if (!row.IsNull("fan")) device.setFan((int)row[7]);
+                        if (!row.IsNull("alarm")) device.setAlarmReport((int)row[8]);
+                        devices.Add(device);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("Wyjątek: " + e.Message);
+                    }
                 }
             }
-            baza.Close();
+            finally
+            {
+                baza.Close();
+            }
             return devices;
         }
 

@@ -176,10 +176,9 @@ namespace Belsavia
 
         public static void updateDeviceList(Device produkt)
         {
-            // This query result is thrown away and nothing in the list is replaced. The list keeps
-            // the same Device instances as before.
-            DeviceList.Where(w => w.Id == produkt.getId()).Select(s => produkt).ToList();
-            setDeviceList(DeviceList);
+            // The entry with the same id is replaced in a new list, so a loop over the old list
+            // goes on undisturbed.
+            setDeviceList(DeviceList.Select(s => s.Id == produkt.getId() ? produkt : s).ToList());
         }
         public static void addToDeviceList(Device device)
         {
@@ -608,14 +607,14 @@ namespace Belsavia
                     {
                         if (nazwaPliku.Substring(indexA + 1, indexB - indexA - 1).Equals(id.ToString()))
                         {
-                            string imagePath = "C:\\Users\\User\\Documents\\Projekty\\Belsavia\\belsavia\\Belsavia\\Images\\logo.png";
+                            string imagePath = "pack://application:,,,/Images/logo.png";
 
                             // Files are sorted by full path in descending order, and the first
                             // matching file gets the new-file icon when isnewFile is set. This
                             // relies on names sorting newest first.
                             if(i==0 & isnewFile)
                             {
-                                imagePath = "C:\\Users\\User\\Documents\\Projekty\\Belsavia\\belsavia\\Belsavia\\Images\\newfile.png";
+                                imagePath = "pack://application:,,,/Images/newfile.png";
                             }
 
 

@@ -221,7 +221,9 @@ namespace Belsavia
             }
             catch (Exception e)
             {
-                
+                // The scan did not start: polling goes on and the user is told why.
+                ModbusService.setOperation("read_default");
+                MessageBox.Show("Nie można rozpocząć skanowania: " + e.Message);
             }
 
         }

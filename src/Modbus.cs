@@ -206,10 +206,10 @@ namespace Belsavia
             string odebranaramka = "";
 
             byte[] noweDane = new byte[8];
-            // The expected reply is address, function, byte count, 2 bytes per register and 2 CRC
-            // bytes: 5 + 2 × ilosc. For example, 3 registers give an 11-byte reply.
-            byte[] pakietodp = new byte[5 + 2*ilosc];
-            int[] pakietdec = new int[pakietodp.Length / 2];
+            // The expected reply is address, function, byte count, one bit per coil packed into
+            // ceil(ilosc / 8) bytes and 2 CRC bytes. For example, 10 coils give a 7-byte reply.
+            byte[] pakietodp = new byte[5 + (ilosc + 7) / 8];
+            int[] pakietdec = new int[ilosc];
 
 
             #region FN1
@@ -234,14 +234,17 @@ namespace Belsavia
             }
             catch (Exception ex) { MessageBox.Show("Blad czytania: " + ex.Message); }
 
-            int j = 0;
             //Wypełnienie zmiennych przesłanymi danymi
             if (SprawdzOdpowiedz(pakietodp))
-                for (int i = 3; i < pakietodp.Length - 1; i += 1)
+            {
+                wartosci = new short[ilosc];
+                for (int i = 0; i < ilosc; i++)
                 {
-                    pakietdec[j] = HexToBit(pakietodp, i, i + 1);
-                    j++;
+                    // Coil i is bit i % 8 of data byte i / 8, lowest bit first.
+                    pakietdec[i] = (pakietodp[3 + i / 8] >> (i % 8)) & 1;
+                    wartosci[i] = (short)pakietdec[i];
                 }
+            }
             #endregion
 
             return wiadomosc;
@@ -260,8 +263,8 @@ namespace Belsavia
             string odebranaramka = "";
 
             byte[] noweDane = new byte[8];
-            byte[] pakietodp = new byte[5 + 2 * ilosc];
-            int[] pakietdec = new int[pakietodp.Length / 2];
+            byte[] pakietodp = new byte[5 + (ilosc + 7) / 8];
+            int[] pakietdec = new int[ilosc];
 
 
             #region FN2
@@ -282,13 +285,15 @@ namespace Belsavia
             catch (Exception ex) { MessageBox.Show("Blad czytania: " + ex.Message); }
 
             //Wypełnienie zmiennych przesłanymi danymi
-            int j = 0;
             if (SprawdzOdpowiedz(pakietodp))
-                for (int i = 3; i < pakietodp.Length - 1; i+=1)
+            {
+                wartosci = new short[ilosc];
+                for (int i = 0; i < ilosc; i++)
                 {
-                    pakietdec[j] = HexToBit(pakietodp, i, i + 1);
-                    j++;
+                    pakietdec[i] = (pakietodp[3 + i / 8] >> (i % 8)) & 1;
+                    wartosci[i] = (short)pakietdec[i];
                 }
+            }
 
 
                 #endregion
@@ -325,6 +330,7 @@ namespace Belsavia
             {
                 if (sp.IsOpen)
                 {
+                    sp.DiscardInBuffer();
                     sp.Write(noweDane, 0, noweDane.Length);
                     // Waits 400 ms before reading, so the whole reply is likely to be in the input
                     // buffer. The 1 s pause after it spaces out successive requests on the shared
@@ -407,7 +413,7 @@ namespace Belsavia
                
             }
 
-            catch (System.Runtime.InteropServices.COMException ex) { DeviceRepository deviceD = new DeviceRepository(); deviceD.connection(); Console.WriteLine("Blad czytania: " + ex.Message); }
+            catch (System.IO.IOException ex) { DeviceRepository deviceD = new DeviceRepository(); deviceD.connection(); Console.WriteLine("Blad czytania: " + ex.Message); }
             catch (System.InvalidOperationException ex) { plik.nadpiszPlik("Wyjątek: " + ex.Message); Console.WriteLine("Blad czytania: " + ex.Message); }
             catch (TimeoutException) 
             { 
@@ -497,8 +503,8 @@ namespace Belsavia
                         {
                             dane2 = dane2 + "." + pakietodp[i];
                         }
-                        // Register k sits in bytes 3+2k and 4+2k. The ten values are pakietdec[0]
-                        // to [9], and the last pair (21, 22) is the CRC, read as a tenth value.
+                        // Register k sits in bytes 3+2k and 4+2k. The nine registers are pakietdec[0]
+                        // to [8], and the last pair (21, 22) is the CRC, read as a tenth value.
                         for (int i = 3; i < pakietodp.Length - 1; i += 2)
                         {
                             pakietdec[j] = HexToBit(pakietodp, i, i + 1);
@@ -506,15 +512,13 @@ namespace Belsavia
                         }
 
                         // The first register selects the layout. Type 1 and type 2 use different
-                        // registers for set points and status. When pakietdec[9] is 0, the
-                        // controller is treated as type 3, even though it was first set to
-                        // pakietdec[0].
+                        // registers for set points and status, and type 3 has a layout of its own.
                         device.setTyp(pakietdec[0]);
                         // Temperatures are sent in tenths of a degree. For example, a raw -45
                         // becomes -4.5.
                         device.setTemp1(Convert.ToDouble(pakietdec[1])/10);
                         device.setTemp2(Convert.ToDouble(pakietdec[2])/10);
-                        if(pakietdec[9]!=0)
+                        if(pakietdec[0]!=0x03)
                         {
                             if(pakietdec[0]==0x01)
                             {
@@ -572,7 +576,7 @@ namespace Belsavia
                 }
             }
 
-            catch (System.Runtime.InteropServices.COMException ex) { DeviceRepository deviceD = new DeviceRepository(); deviceD.connection(); Console.WriteLine("Blad czytania: " + ex.Message); }
+            catch (System.IO.IOException ex) { DeviceRepository deviceD = new DeviceRepository(); deviceD.connection(); Console.WriteLine("Blad czytania: " + ex.Message); }
             catch (System.InvalidOperationException ex) { plik.nadpiszPlik("Wyjątek: " + ex.Message); Console.WriteLine("Blad czytania: " + ex.Message); }
             catch (TimeoutException ex)
             {
@@ -609,6 +613,7 @@ namespace Belsavia
             {
                 if (sp.IsOpen)
                 {
+                    sp.DiscardInBuffer();
                     sp.Write(noweDane, 0, noweDane.Length);
                     Console.WriteLine("Próba wysłania...");
                     Thread.Sleep(timeout);
@@ -663,7 +668,7 @@ namespace Belsavia
                 
             }
 
-            catch (System.Runtime.InteropServices.COMException ex) { DeviceRepository deviceD = new DeviceRepository(); deviceD.connection(); Console.WriteLine("Blad czytania: " + ex.Message); }
+            catch (System.IO.IOException ex) { DeviceRepository deviceD = new DeviceRepository(); deviceD.connection(); Console.WriteLine("Blad czytania: " + ex.Message); }
             catch (System.InvalidOperationException ex) { plik.nadpiszPlik("Wyjątek: " + ex.Message); Console.WriteLine("Blad czytania: " + ex.Message); }
             catch (TimeoutException ex)
             { 
@@ -721,7 +726,7 @@ namespace Belsavia
                 odebranaramka = Convert.ToString(pakietodp[0]);
             }
 
-            catch (System.Runtime.InteropServices.COMException ex) { Console.WriteLine("COMException: " + ex.Message);}
+            catch (System.IO.IOException ex) { Console.WriteLine("IOException: " + ex.Message);}
             catch (System.InvalidOperationException ex) { Console.WriteLine("InvalidOperationException: " + ex.Message); }
             catch (TimeoutException)
             {
@@ -772,11 +777,15 @@ namespace Belsavia
             int j = 0;
             //Wypełnienie zmiennych przesłanymi danymi
             if (SprawdzOdpowiedz(pakietodp))
-                for (int i = 3; i < pakietodp.Length - 1; i +=1)
+            {
+                wartosci = new short[ilosc];
+                for (int i = 3; i < pakietodp.Length - 2; i += 2)
                 {
                     pakietdec[j] = HexToBit(pakietodp, i, i + 1);
+                    wartosci[j] = (short)pakietdec[j];
                     j++;
                 }
+            }
 
             #endregion
 
@@ -826,8 +835,8 @@ namespace Belsavia
 
         /// <summary>
         /// Writes one register and sets the device online if at least the read completed without a
-        /// timeout. odebranaramka only changes after a successful read, which is what the online
-        /// test relies on.
+        /// timeout or port error. odebranaramka only changes after a successful read, which is what
+        /// the online test relies on.
         /// </summary>
         public string WyslijFn6(Device device, ushort adresrejestru, short wartosc)
         {
@@ -861,7 +870,7 @@ namespace Belsavia
                     odebranaramka = odebranaramka + pakietodp[i].ToString() + " . ";
                 }
             }
-            catch (TimeoutException)
+            catch (Exception ex) when (ex is TimeoutException || ex is InvalidOperationException || ex is System.IO.IOException)
             {
                 device.setOnline(false);
                 DeviceRepository.updateDeviceList(device);

@@ -222,17 +222,14 @@ namespace Belsavia
 
         /// <summary>
         /// The value parameter is not used. A read of 45 returns 4.5. If WyslijFn3 returns
-        /// "error_modbus", the cached device value is used instead.
+        /// "error_modbus", the cached device value, already in degrees, is returned instead.
         /// </summary>
         public double getSettingTemp(Device device,double value)
         {
             string temp = "0";
             try {
                  temp =  DeviceRepository.getModbus().WyslijFn3(device, 1, 1);
-                // The cached value is already in degrees, but it is divided by 10 again below. For
-                // example, a cached 4.5 comes back as 0.45. The same applies to the other getters
-                // that fall back to the cache.
-                if (temp.Equals("error_modbus")) {temp = device.getSettingTemp().ToString();}
+                if (temp.Equals("error_modbus")) { return device.getSettingTemp(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getSettingTemp: " + error.Message); }           
             // If the read throws, temp stays "0" and the method returns 0.0.
@@ -244,7 +241,7 @@ namespace Belsavia
             string temp ="0"; 
             try {
                 temp=  DeviceRepository.getModbus().WyslijFn3(device, 2, 1);
-                if (temp.Equals("error_modbus")) { temp = device.getHysteresis().ToString(); }
+                if (temp.Equals("error_modbus")) { return device.getHysteresis(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getMax: " + error.Message); }
             return Convert.ToDouble(temp) / 10;
@@ -255,7 +252,7 @@ namespace Belsavia
             string temp = "0";
             try {
                  temp =  DeviceRepository.getModbus().WyslijFn3(device, 3, 1);
-                if (temp.Equals("error_modbus")) { temp = device.getMax().ToString(); }
+                if (temp.Equals("error_modbus")) { return device.getMax(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getMax: " + error.Message); }
             return Convert.ToDouble(temp) / 10;
@@ -264,7 +261,7 @@ namespace Belsavia
         {
             string temp = "0";
             try { temp =  DeviceRepository.getModbus().WyslijFn3(device, 4, 1);
-                if (temp.Equals("error_modbus")) { temp = device.getMin().ToString(); }
+                if (temp.Equals("error_modbus")) { return device.getMin(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getMin: " + error.Message); }
             return Convert.ToDouble(temp) / 10;
@@ -281,7 +278,7 @@ namespace Belsavia
                Modbus modbus =  DeviceRepository.getModbus();
                if(device.getTyp()==1) { temp =   modbus.WyslijFn3(device, 1043, 1); }
                 if (device.getTyp() == 2) { temp = modbus.WyslijFn3(device, 15, 1); }
-                if (temp.Equals("error_modbus")) { temp = device.getAlarmUp().ToString(); }
+                if (temp.Equals("error_modbus")) { return device.getAlarmUp(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getAlarmUp: " + error.Message); }
             return Convert.ToDouble(temp) / 10;
@@ -297,7 +294,7 @@ namespace Belsavia
                 Modbus modbus = DeviceRepository.getModbus();
                 if(device.getTyp()==1) { temp = modbus.WyslijFn3(device, 1044, 1); }
                 if(device.getTyp()==2) { temp = modbus.WyslijFn3(device, 10, 1);  }
-                if (temp.Equals("error_modbus")) { temp = device.getAlarmDown().ToString(); }
+                if (temp.Equals("error_modbus")) { return device.getAlarmDown(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getAlarmDown: " + error.Message); }
             return Convert.ToDouble(temp) / 10;          
@@ -343,7 +340,7 @@ namespace Belsavia
             try
             {
               temp =  DeviceRepository.getModbus().WyslijFn3(device, 1024, 1);
-                if (temp.Equals("error_modbus")) { temp = device.getOnTempCoolingMode().ToString(); }
+                if (temp.Equals("error_modbus")) { return device.getOnTempCoolingMode(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getOnTempCoolingMode: " + error.Message);
             }
@@ -356,7 +353,7 @@ namespace Belsavia
             try
             {
               temp =  DeviceRepository.getModbus().WyslijFn3(device, 1025, 1);
-                if (temp.Equals("error_modbus")) { temp = device.getOffTempCoolingMode().ToString(); }
+                if (temp.Equals("error_modbus")) { return device.getOffTempCoolingMode(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getOffTempCoolingMode: " + error.Message); }
             return Convert.ToDouble(temp) / 10;
@@ -368,7 +365,7 @@ namespace Belsavia
             try
             {
               temp = DeviceRepository.getModbus().WyslijFn3(device, 1026, 1);
-                if (temp.Equals("error_modbus")) { temp = device.getOnTempHeatingMode().ToString(); }
+                if (temp.Equals("error_modbus")) { return device.getOnTempHeatingMode(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getOnTempHeatingMode: " + error.Message); }
             return Convert.ToDouble(temp) / 10;
@@ -378,7 +375,7 @@ namespace Belsavia
         {
             string temp="0";
             try { temp =  DeviceRepository.getModbus().WyslijFn3(device, 1027, 1);
-                if (temp.Equals("error_modbus")) { temp = device.getOffTempHeatingMode().ToString(); }
+                if (temp.Equals("error_modbus")) { return device.getOffTempHeatingMode(); }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getOffTempHeatingMode: " + error.Message); }
             return Convert.ToDouble(temp) / 10;
@@ -397,8 +394,8 @@ namespace Belsavia
         }
 
         /// <summary>
-        /// This reads three registers starting at 2048. It falls back to the cached off-heating
-        /// temperature on "error_modbus".
+        /// This reads three registers starting at 2048. On "error_modbus" it returns 0, as when the
+        /// read throws.
         /// </summary>
         public double getAlarmStatusEK(Device device)
         {
@@ -406,7 +403,7 @@ namespace Belsavia
             try
             {
                temp =  DeviceRepository.getModbus().WyslijFn3(device, 2048, 3);
-                if (temp.Equals("error_modbus")) { temp = device.getOffTempHeatingMode().ToString(); }
+                if (temp.Equals("error_modbus")) { temp = "0"; }
             }
             catch (Exception error) { Console.WriteLine("Wyjątek getOffTempHeatingMode: " + error.Message); }
             return Convert.ToDouble(temp) / 10;
@@ -418,6 +415,7 @@ namespace Belsavia
             try
             {
                 temp = DeviceRepository.getModbus().WyslijFn3(device, 1038, 1);
+                if (temp.Equals("error_modbus")) { return device.getOverTempAlarm(); }
                 Console.WriteLine("device.getOverTempAlarm(): " + device.getOverTempAlarm());
             }
             catch (Exception error)

@@ -154,7 +154,7 @@ namespace Belsavia
             top = replace_in_file(top, "$stop", end);
             top = replace_in_file(top, "$alarm_count", alarms.ToString());
 
-            string pathRow = Path.Combine(Environment.CurrentDirectory, @"Modules\", "log_row.html");
+            string pathRow = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Modules\", "log_row.html");
             string log_row = readFile(pathRow);
             string[] LogListHtml = new string[LogList.Count+2];
             int l = 0;
@@ -179,7 +179,7 @@ namespace Belsavia
                 LogListHtml[i + 1] = tmp_string;
             }
 
-            string pathLegend = Path.Combine(Environment.CurrentDirectory, @"Modules\", "legend.html");
+            string pathLegend = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Modules\", "legend.html");
             string legendPath = readFile(pathLegend);
             string footer = "</body></html>";
 
@@ -189,9 +189,9 @@ namespace Belsavia
             LogListHtml[LogListHtml.Length - 1] = footer;
 
             string pathDirReport = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Raporty");
-            // The timestamp contains spaces but no characters that are illegal in file names. The
-            // device name is used as it is.
-            string name_raport = device.getName() + "_" + device.getId() + "_" + DateTime.Now.ToString("yyyy MM dd HH mm ss");
+            // The timestamp contains spaces but no characters that are illegal in file names. In the
+            // device name each character illegal in file names becomes "_".
+            string name_raport = string.Join("_", device.getName().Split(Path.GetInvalidFileNameChars())) + "_" + device.getId() + "_" + DateTime.Now.ToString("yyyy MM dd HH mm ss");
             if (Directory.Exists(pathDirReport))
             {
                 genre_pdf(LogListHtml, pathDirReport + "\\" + name_raport + ".pdf");             

@@ -177,7 +177,7 @@ namespace Belsavia {
                 {
                     ListViewItemsCollections.Add(new ReportMenuItem
                     {
-                        GridViewColumnName_ImageSource = @"C:\Users\User\Documents\Projekty\Belsavia\belsavia\Belsavia\Images\logo.png",
+                        GridViewColumnName_ImageSource = "pack://application:,,,/Images/logo.png",
                         GridViewColumnName_Path = @foundFile,
                         GridViewColumnName_LabelContent = System.IO.Path.GetFileName(@foundFile)
                     });
@@ -186,7 +186,7 @@ namespace Belsavia {
         }
 
         /// <summary>
-        /// Rejects input whose last character is not a digit, and values above 24 for hours or 60
+        /// Rejects input whose last character is not a digit, and values above 23 for hours or 59
         /// for minutes.
         /// </summary>
         private void txtNumverValidator(System.Object sender, System.Windows.Input.TextCompositionEventArgs e)
@@ -198,19 +198,19 @@ namespace Belsavia {
                 e.Handled = true;
                 return;
             }
-            // Assumes new text goes at the end; caret position and selected text are ignored, e.g.
-            // "2" then "5" gives 25 and is refused.
-            string readOnlyText = ((TextBox)sender).Text + e.Text;
+            // The text as it will be: the input replaces the selection, at the caret.
+            TextBox pole = (TextBox)sender;
+            string readOnlyText = pole.Text.Remove(pole.SelectionStart, pole.SelectionLength).Insert(pole.SelectionStart, e.Text);
             int value = 0;
             Int32.TryParse(readOnlyText, out value);
             string type = (string)((TextBox)sender).Tag;
 
-            if (type.Equals("HH") == true && value > 24)
+            if (type.Equals("HH") == true && value > 23)
             {
                 e.Handled = true;
             }
 
-            if (type.Equals("MM") == true && value > 60)
+            if (type.Equals("MM") == true && value > 59)
             {
                 e.Handled = true;
             }

@@ -67,14 +67,16 @@ namespace Belsavia
             bool scanCom = (bool)((Button)sender).Tag;
             Config newConfig = new Config();
 
-            // With nothing selected this falls back to index 0, the "Select port" placeholder, so
-            // SelectedValue is non-null below and that placeholder text is what gets saved as the
-            // port.
-            if (ListCom.SelectedValue == null)
+            // With nothing selected (opening the list clears the selection) or the "Select port"
+            // placeholder at index 0, the saved port is kept.
+            if (ListCom.SelectedIndex > 0)
             {
-                ListCom.SelectedIndex = 0;
+                newConfig.setCOM(ListCom.SelectedValue.ToString());
             }
-            newConfig.setCOM(ListCom.SelectedValue.ToString());
+            else
+            {
+                newConfig.setCOM(new DbConnection().selectDbSettings().getCOM());
+            }
             if (CheckPost.IsChecked == true)
             {
                 newConfig.setPost(1);
@@ -92,7 +94,7 @@ namespace Belsavia
                 // existing row is updated.
                 if (conn.selectLicenseDbSettings().getLicense() == null)
                 {
-                    conn.insertCOMDbSettings(ListCom.SelectedValue.ToString(), newConfig.getSkey(), newConfig.getPost());
+                    conn.insertCOMDbSettings(newConfig.getCOM(), newConfig.getSkey(), newConfig.getPost());
                 }
                 else
                 {

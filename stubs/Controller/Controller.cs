@@ -1,6 +1,6 @@
 // Stand-in for the refrigeration controllers on the RS-485 bus: it serves a serial port as the
 // controllers at the given addresses would, in Modbus RTU with the CRC-16 on every frame.
-// 0x42 identify: types 1 and 2 answer nine registers, type 3 eight (see identify).
+// 0x42 identify: nine registers for every type (see identify).
 // 0x03 read holding registers; 0x06 write one register, answered with the echo.
 // An address that it does not hold gets no answer. Registers are kept per address, so what is
 // written shows in the next identify reply and the next read.
@@ -152,7 +152,8 @@ namespace Rs485
 
         /// <summary>
         /// Types 1 and 2: type, T1×10, T2×10, four setpoints, the status word and the relays word.
-        /// Type 3: type, T1×10, T2×10, three setpoints, the alarm word and the fan and cooling word.
+        /// Type 3: type, T1×10, T2×10, three setpoints, the alarm word and the fan and cooling word,
+        /// then a zero.
         /// </summary>
         private short[] identify(byte address)
         {
@@ -170,7 +171,7 @@ namespace Rs485
                     source = new[] { 256, 257, 1024, 1025, 1026, 1027, 0x0802, 0x0A00 };
                     break;
             }
-            short[] values = new short[source.Length + 1];
+            short[] values = new short[9];
             values[0] = (short)type;
             for (int i = 0; i < source.Length; i++)
             {

@@ -92,6 +92,9 @@ namespace Belsavia.Tests
             Assert.Equal(Enumerable.Range(1, 60).Select(i => (double)i), rows.Select(r => r.getTemp1()));
             Assert.Equal(start.AddMinutes(1), rows[0].getDate());
             Assert.Equal(1, rows[0].getAlarmReport());
+
+            Assert.Throws<FormatException>(() => db.selectReportLogs(1, "wczoraj", "dzisiaj"));
+            Assert.Single(db.selectReportLogs(2, start.ToString("g"), start.AddMinutes(60).ToString("g")));
         }
 
         private DataTable zapytanie(string sql)

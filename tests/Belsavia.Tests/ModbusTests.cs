@@ -150,6 +150,26 @@ namespace Belsavia.Tests
             Assert.True(device.getOnline());
             Assert.Equal(55, sterowniki.getRegister(1, 1024));
             Assert.Equal(5.5, modbus.identyfiDevice(device).getOnTempCoolingMode());
+
+            Modbus.sp.Close();
+            try
+            {
+                modbus.WyslijFn6(device, 1024, 65);
+            }
+            finally
+            {
+                Modbus.sp.Open();
+            }
+            Assert.False(device.getOnline());
+        }
+
+        [Fact]
+        public void zmienione_urzadzenie_zastepuje_wpis_na_liscie()
+        {
+            DeviceRepository.setDeviceList(new List<Device> { urzadzenie(1), urzadzenie(2) });
+            Device zmienione = urzadzenie(2);
+            DeviceRepository.updateDeviceList(zmienione);
+            Assert.Same(zmienione, DeviceRepository.findProductById(2));
         }
 
         [Fact]

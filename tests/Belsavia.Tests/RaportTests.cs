@@ -62,6 +62,37 @@ namespace Belsavia.Tests
         }
 
         [Fact]
+        public void raport_pdf_w_dokumentach_przy_innym_katalogu_roboczym()
+        {
+            string dokumenty = noweDokumenty();
+            // genrePdf reads Modules\*.html beside the program; on Linux "Modules\" is one folder name.
+            string moduly = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Modules\\")).FullName;
+            foreach (string szablon in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Modules")))
+            {
+                File.Copy(szablon, Path.Combine(moduly, Path.GetFileName(szablon)), true);
+            }
+            Device device = new Device();
+            device.setId(1);
+            device.setName("Chłodnia");
+            DateTime start = new DateTime(2026, 3, 1, 10, 0, 0);
+            List<ReportContent> rows = repository.listParams(start, start.AddMinutes(2), new List<Device> { log(start.AddMinutes(1), 4.5, 3, 1, 2) });
+
+            string katalog = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Directory.CreateTempSubdirectory().FullName;
+            try
+            {
+                new Plik().genrePdf(device, rows, start.ToString("g"), start.AddMinutes(2).ToString("g"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = katalog;
+            }
+            // The report goes to Documents\Raporty\<name>_<id>_<time>.pdf: on Linux one file name in Documents.
+            string raport = Assert.Single(Directory.GetFiles(dokumenty).Where(f => Path.GetFileName(f).StartsWith("Raporty\\Chłodnia_1_")));
+            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(File.ReadAllBytes(raport), 0, 4));
+        }
+
+        [Fact]
         public void lista_raportow_urzadzenia_po_calym_id()
         {
             string dokumenty = noweDokumenty();
