@@ -58,13 +58,13 @@ namespace Belsavia
             // Handled is set to true when the text contains a non-digit, which drops that
             // keystroke. Pasted text does not pass through here, so the serial box can still
             // receive non-digits.
-            e.Handled = IsTextNumeric(e.Text);
+            e.Handled = IsTextNotNumeric(e.Text);
         }
         /// <summary>
-        /// Despite the name, returns true when the text contains any disallowed character, for
-        /// example "12a" gives true and "123" gives false.
+        /// Returns true when the text contains any disallowed character, for example "12a" gives
+        /// true and "123" gives false.
         /// </summary>
-        private static bool IsTextNumeric(string str)
+        private static bool IsTextNotNumeric(string str)
         {
             Regex reg = new Regex("[^0-9]"); //regex that matches disallowed text
             return reg.IsMatch(str);

@@ -15,7 +15,7 @@ namespace Belsavia
         /// </summary>
         public Device checkAlarm(Device device)
         {
-            String phsicText = "Online";
+            String statusText = "Online";
             // Status starts at 0 and the text at "Online" on every call, so a device with no flag
             // set goes back to online. Each later block overwrites both, so when several flags are
             // set the last block in this method wins. For example, high temperature (2) and door 1
@@ -93,7 +93,7 @@ namespace Belsavia
                     device.setStatus(23);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Tryb grzania";
+                statusText = "Tryb grzania";
                 device.Alarm.setisHeatingOn(System.DateTime.Now);
                 device.setStatus(23);
             }
@@ -107,7 +107,7 @@ namespace Belsavia
                     device.setStatus(24);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Tryb chłodzenia";
+                statusText = "Tryb chłodzenia";
                 device.Alarm.setisCoolingOn(System.DateTime.Now);
                 device.setStatus(24);
             }
@@ -123,7 +123,7 @@ namespace Belsavia
                     device.setStatus(20);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Zewnętrzne urządzenie załączone 1";
+                statusText = "Zewnętrzne urządzenie załączone 1";
                 device.Alarm.setisNormalExternalAlarm(System.DateTime.Now);
                 device.setStatus(20);
             }
@@ -144,7 +144,7 @@ namespace Belsavia
                         device.setAlarmRelay(1);
                     }
                 }
-                phsicText = "Alarm wysokiej temperatury";
+                statusText = "Alarm wysokiej temperatury";
                 device.Alarm.setisAlarm1(System.DateTime.Now);
                 device.setStatus(2);
             }
@@ -165,7 +165,7 @@ namespace Belsavia
                         device.setAlarmRelay(1);
                     }
                 }
-                phsicText = "Alarm niskiej temperatury";
+                statusText = "Alarm niskiej temperatury";
                 device.Alarm.setisAlarm2(System.DateTime.Now);
                 device.setStatus(3);
             }
@@ -179,7 +179,7 @@ namespace Belsavia
                     device.setStatus(4);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Natychmiastowy alarm wysokiej temperatury HACCP";
+                statusText = "Natychmiastowy alarm wysokiej temperatury HACCP";
                 device.Alarm.setisAlarm3(System.DateTime.Now);
                 device.setStatus(4);
             }
@@ -193,7 +193,7 @@ namespace Belsavia
                     device.setStatus(5);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Natychmiastowy alarm niskiej temperatury HACCP";
+                statusText = "Natychmiastowy alarm niskiej temperatury HACCP";
                 device.Alarm.setisAlarm4(System.DateTime.Now);
                 device.setStatus(5);
             }
@@ -207,7 +207,7 @@ namespace Belsavia
                     device.setStatus(6);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Natychmiastowy alarm wysokiej temperatury HACPP";
+                statusText = "Natychmiastowy alarm wysokiej temperatury HACPP";
                 device.Alarm.setisAlarm5(System.DateTime.Now);
                 device.setStatus(6);
             }
@@ -221,7 +221,7 @@ namespace Belsavia
                     device.setStatus(7);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Natychmiastowy alarm niskiej temperatury HACCP";
+                statusText = "Natychmiastowy alarm niskiej temperatury HACCP";
                 device.Alarm.setisAlarm6(System.DateTime.Now);
                 device.setStatus(7);
             }
@@ -235,7 +235,7 @@ namespace Belsavia
                     device.setStatus(12);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Zwarcie czujnika odszraniania";
+                statusText = "Zwarcie czujnika odszraniania";
                 device.Alarm.setisCompactP2(System.DateTime.Now);
                 device.setStatus(12);
             }
@@ -249,7 +249,7 @@ namespace Belsavia
                     device.setStatus(13);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Przerwa w obwodzie czujnika odszraniania";
+                statusText = "Przerwa w obwodzie czujnika odszraniania";
                 device.Alarm.setisDisconnectedP2(System.DateTime.Now);
                 device.setStatus(13);
             }
@@ -263,7 +263,7 @@ namespace Belsavia
                     device.setStatus(14);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Zwarcie czujnika komory";
+                statusText = "Zwarcie czujnika komory";
                 device.Alarm.setisCompactP1(System.DateTime.Now);
                 device.setStatus(14);
             }
@@ -277,7 +277,7 @@ namespace Belsavia
                     device.setStatus(15);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Przerwa w obwodzie czujnika komory";
+                statusText = "Przerwa w obwodzie czujnika komory";
                 device.Alarm.setisDisconnectedP1(System.DateTime.Now);
                 device.setStatus(15);
             }
@@ -291,7 +291,7 @@ namespace Belsavia
                     device.setStatus(16);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Drzwi 1 otwarte";
+                statusText = "Drzwi 1 otwarte";
                 device.Alarm.setisDoorOpenAlarm1(System.DateTime.Now);
                 device.setStatus(16);
             }
@@ -305,7 +305,7 @@ namespace Belsavia
                     device.setStatus(19);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Drzwi 2 otwarte";
+                statusText = "Drzwi 2 otwarte";
                 device.Alarm.setisDoorOpenAlarm2(System.DateTime.Now);
                 device.setStatus(19);
             }
@@ -321,7 +321,7 @@ namespace Belsavia
                     device.setStatus(15);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Przerwa w obwodzie czujnika komory P2";
+                statusText = "Przerwa w obwodzie czujnika komory P2";
                 device.Alarm.setisError1(System.DateTime.Now);
                 device.setStatus(15);
             }
@@ -337,7 +337,7 @@ namespace Belsavia
                     device.setStatus(13);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Przerwa w obwodzie czujnika odszraniania P1";
+                statusText = "Przerwa w obwodzie czujnika odszraniania P1";
                 device.Alarm.setisError2(System.DateTime.Now);
                 device.setStatus(13);
             }
@@ -351,7 +351,7 @@ namespace Belsavia
                     device.setStatus(21);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Awaria zewnętrznego urządzenia";
+                statusText = "Awaria zewnętrznego urządzenia";
                 device.Alarm.setisEmergencyExternalAlarm(System.DateTime.Now);
                 device.setStatus(21);
             }
@@ -365,7 +365,7 @@ namespace Belsavia
                     device.setStatus(22);
                     device.setAlarmPost(true);
                 }
-                phsicText = "Nieprawidłowa wartość ciśnienia";
+                statusText = "Nieprawidłowa wartość ciśnienia";
                 device.Alarm.setisCompressorAlarm(System.DateTime.Now);
                 device.setStatus(22);
             }
@@ -375,17 +375,17 @@ namespace Belsavia
             // 2 or 3 computes the status but shows no text.
             if(device.getTyp() == 1) // jeśli typ to EC
             {
-                device.ListRowEK.getTextStatus(phsicText);
+                device.ListRowEK.setTextStatus(statusText);
             }
 
             if (device.getTyp() == 2) // jesli typ to EU
             {
-                device.ListRow.getTextStatus(phsicText);
+                device.ListRow.setTextStatus(statusText);
             }
 
             if (device.getTyp() == 3) // jesli typ to E30
             {
-                device.List2030.getTextStatus(phsicText);
+                device.List2030.setTextStatus(statusText);
             }
                
 

@@ -26,7 +26,7 @@ namespace Belsavia
             BackgroundWorker worker = (BackgroundWorker)sender;
             DeviceRepository dp = new DeviceRepository();
             List<Device> list = DeviceRepository.getDeviceList();
-            DateTime dataCheckVersion = DateTime.Now;
+            DateTime dataStartScan = DateTime.Now;
             try
             {
                 if (IsConnectedToInternet())
@@ -53,7 +53,7 @@ namespace Belsavia
                                 {
                                     try
                                     {
-                                        dataCheckVersion = DateTime.Now;
+                                        dataStartScan = DateTime.Now;
                                         List<string> devices = new List<string>();
                                         Modbus myModbus = DeviceRepository.getModbus();
                                         int i = 1;
@@ -84,7 +84,7 @@ namespace Belsavia
                                                     i++;
                                                     if (MainWindow.controller != null)
                                                     {
-                                                        TimeSpan timeSpan = DateTime.Now - dataCheckVersion;
+                                                        TimeSpan timeSpan = DateTime.Now - dataStartScan;
                                                         double diffSec = timeSpan.TotalSeconds;
                                                         Console.WriteLine("diffSec " + diffSec);
                                                         if (diffSec >= 5 && MainWindow.controller.IsCanceled)
@@ -359,7 +359,7 @@ namespace Belsavia
                                             dev.setStatus(dd.getStatus());
                                             dev.setDateSave(dev.getDateSave().AddMinutes(1));
                                             dbConnection.insertDbq1000_log(dev.getId(), dev.getCrDate(), dev.getDateSave(), dev.getTemp1(), dev.getTemp2(), dev.getSerial(), dev.getD1(), dev.getDefrosting(), dev.getCompressor(), dev.getFan(), dev.getStatus(), dev.getLight());
-                                            dev.setAuxD1(ms.getAux(dev));
+                                            dev.setAuxD1(ms.getAuxD1(dev));
                                             dev.setAuxD2(ms.getAuxD2(dev));
                                         }
                                         else
@@ -388,7 +388,7 @@ namespace Belsavia
                                             dev.setStatus(dd.getStatus());
                                             dev.setDateSave(DateTime.Now);
                                             dbConnection.insertDbq1000_log(dev.getId(), dev.getCrDate(), dev.getDateSave(), dev.getTemp1(), dev.getTemp2(), dev.getSerial(), dev.getD1(), dev.getDefrosting(), dev.getCompressor(), dev.getFan(), dev.getStatus(), dev.getLight());
-                                            dev.setAuxD1(ms.getAux(dev));
+                                            dev.setAuxD1(ms.getAuxD1(dev));
                                             dev.setAuxD2(ms.getAuxD2(dev));
                                         }
 
@@ -537,12 +537,12 @@ namespace Belsavia
                     case 2:
                         try
                         {
-                            var b = 0;
+                            var scannedId = 0;
                             if (e.UserState.GetType() == typeof(int))
                             {
-                                b = (int)e.UserState;
+                                scannedId = (int)e.UserState;
                             }
-                            var percent = (b * 100) / 255;
+                            var percent = (scannedId * 100) / 255;
                             if (MainWindow.controller != null)
                             {
                                 MainWindow.controller.SetMessage("Postęp skanowania: " + percent + " %");
@@ -550,7 +550,7 @@ namespace Belsavia
                             if (e.UserState.GetType() == typeof(List<string>))
                             {
                                 
-                                var ddd = DeviceRepository.getDeviceList();
+                                var deviceList = DeviceRepository.getDeviceList();
                                 List<int> filteredIds = new List<int>();
                                 try
                                 {
@@ -562,7 +562,7 @@ namespace Belsavia
                                             var filteredList = allId.Where(dev => dev != "error_modbus").ToList();
                                             foreach (var id in filteredList)
                                             {
-                                                if (!ddd.Exists(a => a.getId().ToString() == id))
+                                                if (!deviceList.Exists(a => a.getId().ToString() == id))
                                                 {
                                                     filteredIds.Add(Convert.ToInt32(id));
                                                     Console.WriteLine("dodane " + id);
@@ -681,11 +681,11 @@ namespace Belsavia
                                 if (!getCloudVersion.Equals(currentVersion.ToString()))
                                 {
                                     var mainWindow = Application.Current.MainWindow as MetroWindow;
-                                    var ringCustomDialog = new CustomDialog();
+                                    var versionDialog = new CustomDialog();
                                     Version versionRow = new Version(getCloudVersion, getChangelog);
-                                    ringCustomDialog.Content = versionRow;
-                                    Version.setCustomDialog(ringCustomDialog);
-                                    mainWindow.ShowMetroDialogAsync(ringCustomDialog);
+                                    versionDialog.Content = versionRow;
+                                    Version.setCustomDialog(versionDialog);
+                                    mainWindow.ShowMetroDialogAsync(versionDialog);
                                 }
                             }
                         }

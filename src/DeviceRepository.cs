@@ -301,10 +301,10 @@ namespace Belsavia
         }
 
         //Unix time
-        public long UnixSystemTime(DateTime czasSystemowy)
+        public long UnixSystemTimeMin(DateTime czasSystemowy)
         {
-            // Despite the name, this returns whole minutes since 1970-01-01, truncated. The
-            // input's Kind is ignored, so local and UTC times are treated alike.
+            // Whole minutes since 1970-01-01, truncated. The input's Kind is ignored, so local
+            // and UTC times are treated alike.
             TimeSpan t = czasSystemowy - new DateTime(1970, 1, 1, 0, 0, 0);
             long unix = (long)t.TotalMinutes;
 

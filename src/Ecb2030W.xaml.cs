@@ -97,7 +97,7 @@ namespace Belsavia
             DeviceRepository.updateDeviceList(updatedDevice);
         }
 
-        public void getTextStatus(string ListStatus)
+        public void setTextStatus(string ListStatus)
         {
             if (ListStatus != "")
             {

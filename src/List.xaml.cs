@@ -111,7 +111,7 @@ namespace Belsavia
         /// <summary>
         /// An empty string leaves both labels unchanged.
         /// </summary>
-        public void getTextStatus(string ListStatus)
+        public void setTextStatus(string ListStatus)
         {
             if (ListStatus != "")
             {

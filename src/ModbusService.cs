@@ -446,7 +446,7 @@ namespace Belsavia
         /// This reads two registers at 1055 and converts the reply with Convert.ToInt32. On a bus
         /// error it uses getAuxD1 from the cache.
         /// </summary>
-        public int getAux(Device device)
+        public int getAuxD1(Device device)
         {
             string  aux = "0";
             try

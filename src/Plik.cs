@@ -180,12 +180,12 @@ namespace Belsavia
             }
 
             string pathLegend = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Modules\", "legend.html");
-            string legendPath = readFile(pathLegend);
+            string legend = readFile(pathLegend);
             string footer = "</body></html>";
 
             string pathTopRow = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Modules\", "top_log_row.html");
-            string toLegendPath = readFile(pathTopRow);
-            LogListHtml[0] = top + legendPath + toLegendPath;
+            string top_log_row = readFile(pathTopRow);
+            LogListHtml[0] = top + legend + top_log_row;
             LogListHtml[LogListHtml.Length - 1] = footer;
 
             string pathDirReport = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Raporty");

@@ -479,7 +479,7 @@ namespace Belsavia
         /// An empty string leaves both labels unchanged. Null is not equal to "", so it clears
         /// them.
         /// </summary>
-        public void getTextStatus(string ListStatus)
+        public void setTextStatus(string ListStatus)
         {
             if (ListStatus != "")
             {
