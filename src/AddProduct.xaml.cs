@@ -115,7 +115,6 @@ namespace Belsavia
         }
         private void gotoList(object sender, RoutedEventArgs e)
         {
-            DeviceRepository dr = new DeviceRepository();
             DeviceRepository.refreshList();
         }
         private void listItemOnClick(object sender, SelectionChangedEventArgs e)
@@ -154,16 +153,12 @@ namespace Belsavia
                     nd.setName(txtName.Text);
                     nd.setSerial(txtSerial.Text);
                     nd.setSkey(txtKey.Text);
-                    new DbConnection();
                     DeviceRepository dr = new DeviceRepository();
                     // The pending device is handed over through a static field, so only one device
                     // can be in flight at a time.
                     DeviceRepository.NewDevice = nd;
                     if (!dr.findBySerial(nd.getSerial()))
                     {
-                        new Post();
-
-
                         ModbusService.setOperation("POSTNewProdukt");
                         DeviceRepository.SendPost = true;
 
@@ -197,7 +192,7 @@ namespace Belsavia
         /// </summary>
         public static async void dialogNoConnectionInternet()
         {
-            MessageDialogResult result = await DialogManager.ShowMessageAsync(Application.Current.MainWindow as MetroWindow, "Brak połączenia z Internetem", "Połącz się z Internetem, aby dodać urządzenie", MessageDialogStyle.Affirmative, null);
+            await DialogManager.ShowMessageAsync(Application.Current.MainWindow as MetroWindow, "Brak połączenia z Internetem", "Połącz się z Internetem, aby dodać urządzenie", MessageDialogStyle.Affirmative, null);
         }
     }
 }

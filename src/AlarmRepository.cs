@@ -21,11 +21,9 @@ namespace Belsavia
             // set the last block in this method wins. For example, high temperature (2) and door 1
             // open (16) together leave status 16 and the text "Drzwi 1 otwarte".
             device.setStatus(0);
-            List<Device> device2 = DeviceRepository.getDeviceList();
 
             if (device.getCompressorDelay() == 1) // jesli compresorDelay jest jedynką to 
             {
-                DateTime StartDateTimeSet = device.Alarm.getisCompressorDelay(); // pobieram date i godzine z odpowiedniego elementu
                 // The stored time is the last call on which this flag was seen, not the last
                 // notification. It is refreshed below on every call while the flag stays set. A
                 // flag that stays on therefore notifies only once. It notifies again only after at
@@ -46,7 +44,6 @@ namespace Belsavia
             // back the other for 90 seconds.
             if ((device.getCompressorRelay() == 1) || (device.getDefrosting() == 1))
             {
-                DateTime StartDateTimeSet = device.Alarm.getisCompressorRelay();
                 if ((DateTime.Now - device.Alarm.getisCompressorRelay()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Załączenie agregatu");
@@ -58,7 +55,6 @@ namespace Belsavia
             // The fans relay and the fan flag also share one timestamp and one message.
             if ((device.getFansRelay() == 1) || (device.getFan() == 1))
             {
-                DateTime StartDateTimeSet = device.Alarm.getisFansRelay();
                 if ((DateTime.Now - device.Alarm.getisFansRelay()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Włączony wentylatylator");
@@ -69,7 +65,6 @@ namespace Belsavia
             
             if (device.getColdRoomLightRelay() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisColdRoomLightRelay();
                 if ((DateTime.Now - device.Alarm.getisColdRoomLightRelay()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Włączone oświetlenie");
@@ -83,7 +78,6 @@ namespace Belsavia
             // call.
             if ((device.getHeatingOn() == 1) && (device.getHeatingMode() == 1))
             {
-                DateTime StartDateTimeSet = device.Alarm.getisHeatingOn();
                 if ((DateTime.Now - device.Alarm.getisHeatingOn()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Tryb grzania");
@@ -100,7 +94,6 @@ namespace Belsavia
 
             if ((device.getCoolingOn() == 1) && (device.getHeatingMode() == 0))
             {
-                DateTime StartDateTimeSet = device.Alarm.getisCoolingOn();
                 if ((DateTime.Now - device.Alarm.getisCoolingOn()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Tryb chłodzenia");
@@ -116,7 +109,6 @@ namespace Belsavia
             // down the method overrides codes set further up.
             if (device.getNormalExternalAlarm() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisNormalExternalAlarm();
                 if ((DateTime.Now - device.Alarm.getisNormalExternalAlarm()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Zewnętrzne urządzenie załączone 1");
@@ -130,7 +122,6 @@ namespace Belsavia
 
             if (device.Alarm.getAlarm1() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisAlarm1();
                 if ((DateTime.Now - device.Alarm.getisAlarm1()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Alarm wysokiej temperatury");
@@ -151,7 +142,6 @@ namespace Belsavia
 
             if (device.Alarm.getAlarm2() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisAlarm2();
                 if ((DateTime.Now - device.Alarm.getisAlarm2()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Alarm niskiej temperatury");
@@ -172,7 +162,6 @@ namespace Belsavia
 
             if (device.Alarm.getAlarm3() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisAlarm3();
                 if ((DateTime.Now - device.Alarm.getisAlarm3()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Natychmiastowy alarm wysokiej temperatury HACCP");
@@ -186,7 +175,6 @@ namespace Belsavia
 
             if (device.Alarm.getAlarm4() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisAlarm4();
                 if ((DateTime.Now - device.Alarm.getisAlarm4()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Natychmiastowy alarm niskiej temperatury HACCP");
@@ -200,7 +188,6 @@ namespace Belsavia
 
             if (device.Alarm.getAlarm5() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisAlarm5();
                 if ((DateTime.Now - device.Alarm.getisAlarm5()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Natychmiastowy Alarm wysokiej temperatury HACPP");
@@ -214,7 +201,6 @@ namespace Belsavia
 
             if (device.Alarm.getAlarm6() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisAlarm6();
                 if ((DateTime.Now - device.Alarm.getisAlarm6()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Natychmiastowy alarm niskiej temperatury HACCP");
@@ -228,7 +214,6 @@ namespace Belsavia
 
             if (device.getCompactP2() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisCompactP2();
                 if ((DateTime.Now - device.Alarm.getisCompactP2()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Zwarcie czujnika odszraniania");
@@ -242,7 +227,6 @@ namespace Belsavia
 
             if (device.getDisconnectedP2() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisDisconnectedP2();
                 if ((DateTime.Now - device.Alarm.getisDisconnectedP2()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Przerwa w obwodzie czujnika odszraniania");
@@ -256,7 +240,6 @@ namespace Belsavia
 
             if (device.getCompactP1() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisCompactP1();
                 if ((DateTime.Now - device.Alarm.getisCompactP1()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Zwarcie czujnika komory");
@@ -270,7 +253,6 @@ namespace Belsavia
 
             if (device.getDisconnectedP1() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisDisconnectedP1();
                 if ((DateTime.Now - device.Alarm.getisDisconnectedP1()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Przerwa w obwodzie czujnika komory");
@@ -284,7 +266,6 @@ namespace Belsavia
 
             if (device.getDoorOpenAlarm1() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisDoorOpenAlarm1();
                 if ((DateTime.Now - device.Alarm.getisDoorOpenAlarm1()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Drzwi 1 otwarte");
@@ -298,7 +279,6 @@ namespace Belsavia
 
             if (device.getDoorOpenAlarm2() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisDoorOpenAlarm2();
                 if ((DateTime.Now - device.Alarm.getisDoorOpenAlarm2()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Drzwi 2 otwarte");
@@ -314,7 +294,6 @@ namespace Belsavia
             // own timestamp and text. The two can only be told apart by the text.
             if (device.getErrorT1() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisError1();
                 if ((DateTime.Now - device.Alarm.getisError1()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Przerwa w obwodzie czujnika komory P2");
@@ -330,7 +309,6 @@ namespace Belsavia
             // own timestamp and text.
             if (device.getErrorT2() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisError2();
                 if ((DateTime.Now - device.Alarm.getisError2()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Przerwa w obwodzie czujnika odszraniania P1");
@@ -344,7 +322,6 @@ namespace Belsavia
 
             if (device.getEmergencyExternalAlarm() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisEmergencyExternalAlarm();
                 if ((DateTime.Now - device.Alarm.getisEmergencyExternalAlarm()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Awaria zewnętrznego urządzenia 1");
@@ -358,7 +335,6 @@ namespace Belsavia
 
             if (device.getCompressorAlarm() == 1)
             {
-                DateTime StartDateTimeSet = device.Alarm.getisCompressorAlarm();
                 if ((DateTime.Now - device.Alarm.getisCompressorAlarm()).TotalSeconds >= 90)
                 {
                     Notification.addMsgToList(System.DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy"), device.getName() + "(" + device.getSerial() + ")", "Nieprawidłowa wartość ciśnienia 1");

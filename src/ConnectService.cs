@@ -327,7 +327,6 @@ namespace Belsavia
                                         dev.setOnline(false);
                                         dev.setStatus(1); //Alarmowanie gdy produkt nie connectuje
                                         dev.setErrorStep(3);
-                                        var plik = new Plik();
                                     }
                                     TimeSpan timeSpan = DateTime.Now - dev.getDateSave();
                                     double diffSec = timeSpan.TotalSeconds;
@@ -401,7 +400,6 @@ namespace Belsavia
                                     if (postTime >= 60)
                                     {//minuta
                                         Config configeb = dbConnection.selectDbSettings();
-                                        var plik = new Plik();
                                         if (configeb.getPost() == 1)
                                         {
                                             bool anyOnline = false;
@@ -457,7 +455,6 @@ namespace Belsavia
 
         public void updateView(object sender, ProgressChangedEventArgs e)
         {
-            ModbusService ms = new ModbusService();
             try
             {
                 var i = e.ProgressPercentage;
@@ -478,7 +475,6 @@ namespace Belsavia
                                 Device listRow = (Device)e.UserState;
                                 if (listRow != null)
                                 {
-                                    var dr1 = new DeviceRepository();
                                     if (listRow.getTyp() == 1)
                                     {
                                         if (listRow.ListRowEK != null && DeviceRepository.getStackPanel().Children.IndexOf(listRow.ListRowEK) >= 0 && listRow.getOnline())
@@ -644,7 +640,6 @@ namespace Belsavia
                                 AddProduct.LoadAddProduct.Visibility = Visibility.Hidden;
                                 AddProduct.btnAddProduct.Visibility = Visibility.Visible;
                                 MessageBox.Show("Upewnij się, że dodawane urządzenie jest obsługiwane przez to oprogramowanie. Więcej informacji na vendor.example", "Nieznane urządzenie", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                                DeviceRepository dr = new DeviceRepository();
                                 DeviceRepository.refreshList();
                             }
                             if((int)e.UserState == 4 && OpenDialogNoConnection)

@@ -37,7 +37,6 @@ namespace Belsavia
             List<Device> devices = new List<Device>();
             try
             {
-                DataSet dtset = new DataSet();
                 string selectString = "Select uid, crdate, name, serial, alarm1up, alarm1down, alarm2up, alarm2down, email, phone, smsinfo, smssend, Type, skey from product";
                 baza = getDbConnection();
                 baza.Open();
@@ -206,7 +205,6 @@ namespace Belsavia
         public Config selectDbSettings()
         {
             Config config = new Config();
-            DataSet dtset = new DataSet();
             try
             {
                 baza = getDbConnection();
@@ -261,7 +259,6 @@ namespace Belsavia
         public Config selectLicenseDbSettings()
         {
             Config config = new Config();
-            DataSet dtset = new DataSet();
             try
             {
                 baza = getDbConnection();
@@ -370,7 +367,6 @@ namespace Belsavia
         public ChartValues<DateModel> selectLastHourLogs(int id)
         {
             ChartValues<DateModel> logs = new ChartValues<DateModel>();
-            DataSet dtset = new DataSet();
             baza = getDbConnection();
             baza.Open();
             // The window is one hour back from local time. A call at 14:30 returns rows dated
@@ -410,7 +406,6 @@ namespace Belsavia
         public List<Device> selectReportLogs(int id, String start, String end)
         {
             List<Device> devices = new List<Device>();
-            DataSet dtset = new DataSet();
             baza = getDbConnection();
             baza.Open();
             try
@@ -497,7 +492,6 @@ namespace Belsavia
         public int selectNrRunApp()
         {
             int nrRunApp = 0;
-            DataSet dtset = new DataSet();
             baza = getDbConnection();
             baza.Open();
             // On an empty log table MAX returns one row holding DBNull. Its ToString is empty, so
@@ -524,7 +518,6 @@ namespace Belsavia
         {
             int nrRunApp = MainWindow.getNrRunApp();
             List<Device> devices = new List<Device>();
-            DataSet dtset = new DataSet();
             baza = getDbConnection();
             baza.Open();
             // Only rows from the current run with a nonzero alarm value are returned. Alarms from
@@ -570,7 +563,6 @@ namespace Belsavia
         public List<Device> findDeviceByIdFromDb(int id)
         {
             List<Device> devices = new List<Device>();
-            DataSet dtset = new DataSet();
             baza = getDbConnection();
             baza.Open();
             // Type and skey are not selected here, so devices from this lookup keep Device
@@ -613,7 +605,6 @@ namespace Belsavia
         public List<String> selectAllLogs(int id)
         {
             List<String> logs = new List<String>();
-            DataSet dtset = new DataSet();
             baza = getDbConnection();
             baza.Open();
             string selectString = "Select date, t1 from q1000_log WHERE (uid = " + id + ")";

@@ -124,10 +124,6 @@ namespace Belsavia
 
         private void configSettings(object sender, RoutedEventArgs e)
         {
-            Button btn = ((Button)sender);
-
-            var btnTAG = (Button)btn.Tag;
-
             DeviceRepository.settings_dialog(true);
 
             if (ConfigFlyout.IsOpen == true)
@@ -201,8 +197,6 @@ namespace Belsavia
                 // The previous controller is dropped so callers never see a stale dialog; it stays
                 // null if the dialog fails to open.
                 controller = null;
-
-                CancellationTokenSource cts = new CancellationTokenSource();
 
                MetroDialogSettings settings = new MetroDialogSettings();
                    

@@ -689,8 +689,6 @@ namespace Belsavia
 
         public string scanPort(byte id , ushort adrespoczatkowy, ushort ilosc)
         {
-            Plik plik = new Plik();
-
             string odebranaramka = "error_modbus";
             byte[] noweDane = new byte[7];
             byte[] pakietodp = new byte[23];
@@ -1085,11 +1083,6 @@ namespace Belsavia
                             device.setFan(Convert.ToInt32(p2[12]));
                             device.setHeatingOn(Convert.ToInt32(p2[13]));
                             device.setCoolingOn(Convert.ToInt32(p2[14]));
-                        }
-
-                        if(device.getCompressorRelay()==1)
-                        {
-                            new Plik();
                         }
 
                         // Checked after the relay bits are set: a compressor in delay is shown as

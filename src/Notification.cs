@@ -21,7 +21,6 @@ namespace Belsavia {
         public Notification()
         {
             InitializeComponent();
-            DeviceRepository repository = new DeviceRepository();
             Notification.ListMsg = ListViewNotification;
         }
 

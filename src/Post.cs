@@ -82,7 +82,6 @@ namespace Belsavia {
                               
             }
 
-            List<Post> values = new List<Post>();
             var js = new JavaScriptSerializer();
             var json = js.Serialize(produkty);
 

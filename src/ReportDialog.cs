@@ -125,14 +125,14 @@ namespace Belsavia {
                     }
                     else
                     {
-                        var result = await MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(System.Windows.Application.Current.MainWindow as MetroWindow, "Przedział czasu",
+                        await MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(System.Windows.Application.Current.MainWindow as MetroWindow, "Przedział czasu",
                                        "Przedzał czasu nie może przekraczać 7 dni");
                     }
                     
                 }
                 else
                 {
-                    var result = await MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(System.Windows.Application.Current.MainWindow as MetroWindow, "Przedział czasu",
+                    await MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(System.Windows.Application.Current.MainWindow as MetroWindow, "Przedział czasu",
                                            "Nieprawidłowo wybrany przedział czasu. Wybierz ponownie");
                 }
             }
@@ -157,7 +157,6 @@ namespace Belsavia {
         protected async Task updateDevice()
         {
             MetroWindow window = System.Windows.Application.Current.MainWindow as MetroWindow;
-            DeviceRepository repository = new DeviceRepository();
 
             var settings = new MetroDialogSettings();
             settings.NegativeButtonText = "Anuluj";

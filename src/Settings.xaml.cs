@@ -100,7 +100,6 @@ namespace Belsavia
                 {
                     conn.updateSettings(newConfig);
                 }
-                DeviceRepository dr = new DeviceRepository();
                 Modbus modb = new Modbus();
                 modb.zamknijCOM();
                 // Blocks the UI thread for 200 ms between zamknijCOM and reopening the port.

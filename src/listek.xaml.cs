@@ -200,13 +200,12 @@ namespace Belsavia
             Device device = ((Device[])((Button)sender).Tag)[0];
             if(device.getOnline())
             {
-                DeviceRepository deviceRepo = new DeviceRepository();
                 // The device is stored before the dialog is created.
                 DeviceRepository.setSingleEditDevice(device);
                 dialogEdit();
             }else
             {
-                MessageDialogResult result = await DialogManager.ShowMessageAsync(System.Windows.Application.Current.MainWindow as MetroWindow, device.getName() + " status - Offline", "Konfiguracja urządzenia jest możliwa wyłącznie w trybie online", MessageDialogStyle.Affirmative, null);
+                await DialogManager.ShowMessageAsync(System.Windows.Application.Current.MainWindow as MetroWindow, device.getName() + " status - Offline", "Konfiguracja urządzenia jest możliwa wyłącznie w trybie online", MessageDialogStyle.Affirmative, null);
 
             }
         }
@@ -343,7 +342,7 @@ namespace Belsavia
 
         public static async void dialogSuccessSave()
         {
-            MessageDialogResult result = await DialogManager.ShowMessageAsync(System.Windows.Application.Current.MainWindow as MetroWindow, "Zakończono zapis parametrów", "Czy chcesz zakończyć proces konfiguracji", MessageDialogStyle.Affirmative, null);
+            await DialogManager.ShowMessageAsync(System.Windows.Application.Current.MainWindow as MetroWindow, "Zakończono zapis parametrów", "Czy chcesz zakończyć proces konfiguracji", MessageDialogStyle.Affirmative, null);
 
         }
 
@@ -354,8 +353,6 @@ namespace Belsavia
         /// </summary>
         public void updatedStatus(int id, double temp)
         {
-            DbConnection conn = new DbConnection();
-            DeviceRepository deviceRepo = new DeviceRepository();
             Device updatedDevice = DeviceRepository.findProductById(id);
             AlarmRepository alarmRepo = new AlarmRepository();
 
