@@ -72,9 +72,9 @@ namespace Belsavia
             {
                 mb = new Modbus();
                 int BaudRate = 9600;
-                Parity parity = (Parity)Enum.Parse(typeof(Parity), "None");
+                Parity parity = Parity.None;
                 int DataBits = 8;
-                StopBits stopBits = (StopBits)Enum.Parse(typeof(StopBits), "One");
+                StopBits stopBits = StopBits.One;
                 try
                 {
                     DbConnection db = new DbConnection();
@@ -306,9 +306,7 @@ namespace Belsavia
             // Whole minutes since 1970-01-01, truncated. The input's Kind is ignored, so local
             // and UTC times are treated alike.
             TimeSpan t = czasSystemowy - new DateTime(1970, 1, 1, 0, 0, 0);
-            long unix = (long)t.TotalMinutes;
-
-            return unix;
+            return (long)t.TotalMinutes;
         }
         //Różnica czasu w minutach
         public long getUnixMinutes(DateTime Start, DateTime End)
@@ -322,9 +320,7 @@ namespace Belsavia
         public static long UnixSystemTimeSec(DateTime czasSystemowy)
         {
             TimeSpan t = czasSystemowy - new DateTime(1970, 1, 1, 0, 0, 0);
-            long unix = (long)t.TotalSeconds;
-
-            return unix;
+            return (long)t.TotalSeconds;
         }
         //Szukanie w liście 
         public string[] searchInList(List<Device> list, string data)

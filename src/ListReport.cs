@@ -49,7 +49,7 @@ namespace Belsavia {
             {
                 // Opens the report with the shell's default handler for its path; a
                 // non-ReportMenuItem item would make this throw.
-                Process.Start((e.AddedItems[0] as Belsavia.ReportMenuItem).GridViewColumnName_Path.ToString());
+                Process.Start((e.AddedItems[0] as Belsavia.ReportMenuItem).GridViewColumnName_Path);
             }
         }
 

@@ -387,8 +387,8 @@ namespace Belsavia
                         {
                             if(device.getTyp()==0x03)
                             {
-                                device.setAuxD1(Convert.ToInt32(pakietodp[4]));
-                                device.setAuxD2(Convert.ToInt32(pakietodp[6]));
+                                device.setAuxD1(pakietodp[4]);
+                                device.setAuxD2(pakietodp[6]);
                                 DeviceRepository.updateDeviceList(device);
                             }
                         }
@@ -808,7 +808,7 @@ namespace Belsavia
             #region FN5
             // The value is written as the two data bytes. For Modbus function 5, a coil is
             // switched on by 0xFF00 and off by 0x0000.
-            wiadomosc = BudujWiadomosc(adres, 0x05, adresrejestru, Convert.ToInt16(wartosc), ref noweDane);
+            wiadomosc = BudujWiadomosc(adres, 0x05, adresrejestru, wartosc, ref noweDane);
 
             //Wysyłanie i pobranie danych
             try
@@ -844,9 +844,8 @@ namespace Belsavia
             byte[] pakietodp = new byte[8];
 
             #region FN6
-            // Convert.ToInt16 on a short is the identity. A negative value is sent in two's
-            // complement, so -1 goes out as 0xFF, 0xFF.
-            wiadomosc = BudujWiadomosc((byte)device.getId(), 0x06, adresrejestru, Convert.ToInt16(wartosc), ref noweDane);
+            // A negative value is sent in two's complement, so -1 goes out as 0xFF, 0xFF.
+            wiadomosc = BudujWiadomosc((byte)device.getId(), 0x06, adresrejestru, wartosc, ref noweDane);
 
             //Wysyłanie i pobranie danych
             try

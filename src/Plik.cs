@@ -79,8 +79,7 @@ namespace Belsavia
         /// </summary>
         public String[] parsuj(String data)
         {
-            string[] s = new Regex("\\s*\\r\\s*").Split(data.Trim());
-            return s;
+            return new Regex("\\s*\\r\\s*").Split(data.Trim());
         }
 
         public String[] parseEditFile(String data)
@@ -124,15 +123,12 @@ namespace Belsavia
         }
 
         public string getPathTo(string name) {
-            string sciezka = System.IO.Path.Combine(Environment.CurrentDirectory, @"Data\", name);
-            return sciezka;
+            return System.IO.Path.Combine(Environment.CurrentDirectory, @"Data\", name);
         }
 
         public string replace_in_file(string file,string word,string value)
         {
-            string sciezka = file;
-            sciezka = sciezka.Replace(word, value);
-            return sciezka;
+            return file.Replace(word, value);
         }
 
         /// <summary>
