@@ -199,9 +199,9 @@ namespace Belsavia {
             }
             // The text as it will be: the input replaces the selection, at the caret.
             TextBox pole = (TextBox)sender;
-            string readOnlyText = pole.Text.Remove(pole.SelectionStart, pole.SelectionLength).Insert(pole.SelectionStart, e.Text);
+            string newText = pole.Text.Remove(pole.SelectionStart, pole.SelectionLength).Insert(pole.SelectionStart, e.Text);
             int value = 0;
-            Int32.TryParse(readOnlyText, out value);
+            Int32.TryParse(newText, out value);
             string type = (string)((TextBox)sender).Tag;
 
             if (type.Equals("HH") == true && value > 23)
